@@ -1,0 +1,21 @@
+using System;
+using System.Windows.Forms;
+
+// This is the main entry point for the Basis Transport Application
+namespace Pelratec.BasisTransport
+{
+    static class Program
+    {
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            // Visual styles and text rendering must be set before the first window is created.
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            Application.Run(new MainForm());
+        }
+    }
+}
