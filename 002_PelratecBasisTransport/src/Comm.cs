@@ -74,6 +74,7 @@ namespace Pelratec.BasisTransport
 
         public void Cancel()
         {
+            m_bgWorker.CancelAsync();
         }
 
         /// <summary>
@@ -166,10 +167,15 @@ namespace Pelratec.BasisTransport
                                 }
                             }
                         }
+                        else
+                        {
+                            // Read returns 0 once the client has disconnected. Mono leaves
+                            // IsConnected true then, so the loop ends here.
+                            break;
+                        }
                     } while (pipeServer.IsConnected && !m_bgWorker.CancellationPending);
 
-                    // Reached when the client disconnects, since Read then returns 0 and
-                    // IsConnected turns false.
+                    // Reached when the client disconnects.
                     this.PostStatus("Client connection closed.");
                     pipeServer.Close();
                     pipeServer = null;

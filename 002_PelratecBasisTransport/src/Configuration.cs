@@ -15,6 +15,9 @@ namespace Pelratec.BasisTransport
     private const string CONFIG_FILE_NAME = "BESTOfflineSeriesConfiguration.xml";
     public const string DEFAULT_TAG_FILE_NAME = "_BESTTransportSync.dat";
     public const string DEFAULT_DB_FILE_NAME = "BESTOfflineSeries.sdf";
+    public const int SYNC_PRIMARY_MOBILE = (int)PrimarySyncOptions.MobileDevice;
+    public const int SYNC_PRIMARY_SYNC_FILE = (int)PrimarySyncOptions.DiskFile;
+    public const int SYNC_PRIMARY_USER_CHOOSE = (int)PrimarySyncOptions.UserSelect;
     private ConfigurationSettings m_configSettings;
     private object s_lock;
 
@@ -430,6 +433,21 @@ namespace Pelratec.BasisTransport
       DBFilename = Configuration.DEFAULT_DB_FILE_NAME;
       DetectRemovableMedia = 1;
       TagFilename = Configuration.DEFAULT_TAG_FILE_NAME;
+    }
+  }
+
+  public class MobileSyncOptions
+  {
+    [System.Xml.Serialization.XmlAttribute("path")]
+    public string Path { get; set; }
+
+    [System.Xml.Serialization.XmlAttribute("databaseFilename")]
+    public string DBFilename { get; set; }
+
+    public MobileSyncOptions()
+    {
+      Path = Configuration.DefaultMobileSyncPath;
+      DBFilename = Configuration.DEFAULT_DB_FILE_NAME;
     }
   }
 

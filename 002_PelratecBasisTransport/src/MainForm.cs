@@ -1334,7 +1334,7 @@ namespace Pelratec.BasisTransport
          // -1 means the step count is unknown, and a scale of 10 is used instead.
          this.statusBarItemProgress.Maximum  = (numSteps == -1 ? 10 : numSteps);
          this.statusBarItemProgress.Value    = 0;
-
+         this.statusBarItemProgress.Visible  = true;
       }
 
       private void ProgressBarStep(int stepNum)
@@ -1660,12 +1660,12 @@ namespace Pelratec.BasisTransport
 
                      frmOptions.ShowDialog();
 
-                     // SwitchWithEject only sets EjectRequested and leaves the directory request
+                     // EjectMobileDevice only sets EjectRequested and leaves the directory request
                      // pending. After the eject, the Ejected branch requests directory activation
                      // again if the directory is available.
                      switch (frmOptions.SelectedOption)
                      {
-                        case DeviceSwitchOption.SwitchWithEject:
+                        case DeviceSwitchOption.EjectMobileDevice:
                         {
                            // just set the request and the next iteration will handle it.
                            this.m_mobileDeviceStatus = MobileDeviceStatus.EjectRequested;
@@ -1677,7 +1677,7 @@ namespace Pelratec.BasisTransport
                            currentDeviceStatus = (m_config.FileSyncDetectRemovableMedia ? DeviceStatus.ThumbReady : DeviceStatus.DiskFileReady);
                            break;
                         }
-                        case DeviceSwitchOption.Cancel:
+                        case DeviceSwitchOption.DoNotSwitch:
                         {
                            // cancel the activation request
                            this.m_directoryStatus = DirectoryStatus.Inactive;

@@ -84,6 +84,7 @@ namespace Pelratec.BasisTransport {
             this.syncDatabaseNameTextBox.Name = "syncDatabaseNameTextBox";
             this.syncDatabaseNameTextBox.Size = new System.Drawing.Size(268, 20);
             this.syncDatabaseNameTextBox.TabIndex = 7;
+            this.syncDatabaseNameTextBox.Validating += new System.ComponentModel.CancelEventHandler(this.syncDatabaseNameTextBox_Validating);
             // 
             // syncDatabaseLabel
             // 
