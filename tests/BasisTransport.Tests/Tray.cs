@@ -20,7 +20,7 @@ namespace BasisTransport.Tests
     public sealed class Tray : IDisposable
     {
         private const BindingFlags Members = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
-        private readonly Thread m_ui;
+        private Thread m_ui;
 
         public MainForm Form { get; private set; }
 
@@ -29,16 +29,47 @@ namespace BasisTransport.Tests
             get { return Configuration.GetInstance(); }
         }
 
+        /// <summary>
+        /// Removes the configuration file and the loaded settings, as on a machine where the tray
+        /// has never run, and returns the defaults that the first load writes.
+        /// </summary>
+        public static Configuration FreshConfig()
+        {
+            File.Delete(Configuration.ConfigPathAndFile);
+            typeof(Configuration).GetField("m_config", Members).SetValue(null, null);
+            return Config;
+        }
+
+        public static string ConfigFileText
+        {
+            get { return File.ReadAllText(Configuration.ConfigPathAndFile); }
+        }
+
         public Tray()
         {
             // The installer's SETACCESS step makes this folder on Windows.
             Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Contoso Security", "Contoso Transport"));
-            ManualResetEvent created = new ManualResetEvent(false);
-            m_ui = new Thread(() => { Form = new MainForm(); created.Set(); Application.Run(Form); });
-            m_ui.SetApartmentState(ApartmentState.STA);
-            m_ui.Start();
-            created.WaitOne();
-            WaitFor(() => Form.IsHandleCreated && Field(Form, "m_comm") != null);
+            // Mono can leave an earlier Application.Exit's quit for the next message loop, which
+            // then closes the new window at once: start it again when that happens.
+            for (int attempt = 0; ; attempt++)
+            {
+                ManualResetEvent created = new ManualResetEvent(false);
+                m_ui = new Thread(() => { Form = new MainForm(); created.Set(); Application.Run(Form); });
+                m_ui.SetApartmentState(ApartmentState.STA);
+                m_ui.Start();
+                created.WaitOne();
+                WaitFor(() => Form.IsDisposed || (Form.IsHandleCreated && Field(Form, "m_comm") != null));
+                Thread.Sleep(500);
+                if (Form.IsHandleCreated || attempt == 2)
+                {
+                    break;
+                }
+                m_ui.Join(10000);
+                if (Field(Form, "m_comm") != null)
+                {
+                    ReleasePipe(Comm);
+                }
+            }
         }
 
         public Comm Comm
@@ -63,7 +94,7 @@ namespace BasisTransport.Tests
 
         public T Control<T>(string name)
         {
-            return (T)Field(Form, name);
+            return Field<T>(Form, name);
         }
 
         public void Click(string item)
@@ -82,16 +113,29 @@ namespace BasisTransport.Tests
         public void Dispose()
         {
             Comm comm = Comm;
-            try
+            if (!Form.IsDisposed)
             {
                 OnUi(() => Form.Close());
             }
-            catch (Exception)
+            else
             {
-                // already closed by Exit
+                // Exit closed it. Mono leaves Application.Exit's quit for the next message loop:
+                // let a throwaway loop take it.
+                Thread drain = new Thread(() =>
+                {
+                    Form blank = new Form();
+                    blank.Shown += (s, e) => blank.BeginInvoke(new Action(blank.Close));
+                    Application.Run(blank);
+                });
+                drain.Start();
+                drain.Join(10000);
             }
             m_ui.Join(10000);
+            ReleasePipe(comm);
+        }
 
+        private static void ReleasePipe(Comm comm)
+        {
             // Comm.Cancel cannot wake a listener that waits for a client, and the process would end
             // here. Detach the closed form and connect once so the listener lets the pipe go.
             foreach (FieldInfo f in typeof(Comm).GetFields(Members).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
@@ -147,6 +191,19 @@ namespace BasisTransport.Tests
             return target.GetType().GetField(name, Members).GetValue(target);
         }
 
+        public static T Field<T>(object target, string name)
+        {
+            return (T)Field(target, name);
+        }
+
+        /// <summary>
+        /// The text of Mono's MessageBoxForm, which it keeps in a field of its own.
+        /// </summary>
+        public static string MessageText(Form messageBox)
+        {
+            return (string)Field(messageBox, "msgbox_text");
+        }
+
         public static void SetField(object target, string name, object value)
         {
             target.GetType().GetField(name, Members).SetValue(target, value);
@@ -175,6 +232,41 @@ namespace BasisTransport.Tests
             T found = null;
             WaitFor(() => (found = Application.OpenForms.OfType<T>().FirstOrDefault(f => condition == null || condition(f))) != null);
             return found;
+        }
+
+        /// <summary>
+        /// Shows a dialog modally on a UI thread of its own, without a MainForm, and returns it once
+        /// it is up.
+        /// </summary>
+        public static T Modal<T>(Func<T> create) where T : Form
+        {
+            T dialog = null;
+            ManualResetEvent shown = new ManualResetEvent(false);
+            Thread ui = new Thread(() => { dialog = create(); dialog.Shown += (s, e) => shown.Set(); dialog.ShowDialog(); });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            shown.WaitOne(20000);
+            return dialog;
+        }
+
+        /// <summary>
+        /// Waits for a message box (Mono's MessageBoxForm) and returns its text.
+        /// </summary>
+        public static Form WaitForMessageBox()
+        {
+            return WaitForForm<Form>(f => f.GetType().Name == "MessageBoxForm");
+        }
+
+        /// <summary>
+        /// Cancels a dialog that a failed test left open.
+        /// </summary>
+        public static void CloseIfOpen(Form dialog)
+        {
+            if (dialog != null && dialog.IsHandleCreated && dialog.Visible)
+            {
+                Answer(dialog, DialogResult.Cancel);
+                WaitFor(() => !dialog.Visible);
+            }
         }
 
         /// <summary>
