@@ -141,6 +141,7 @@ namespace BasisTransport.Tests
                 finally
                 {
                     sleeper.Kill();
+                    sleeper.WaitForExit();
                 }
             }
 
