@@ -1,5 +1,7 @@
 using System;
+using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -318,6 +320,26 @@ namespace BasisTransport.Tests
                     Assert.True(cancel.WaitOne(0));
                     Assert.True(upload.WaitOne(0));
                 }
+            }
+        }
+
+        [Fact]
+        public void SyncMonitor_InProgressEventStartsTheAnimationAndCancel_ResetStopsThem()
+        {
+            using (EventWaitHandle inProgress = new EventWaitHandle(false, EventResetMode.ManualReset, MainForm.EVENT_SYNC_IN_PROGRESS_NAME))
+            using (Tray tray = new Tray())
+            {
+                NotifyIcon trayIcon = tray.Control<NotifyIcon>("trayIcon");
+                Icon still = trayIcon.Icon;
+                // Mono answers false for Enabled of any item in a closed drop-down: read the item's own flag.
+                Func<bool> cancelEnabled = () => tray.OnUi(() => (bool)typeof(ToolStripItem).GetField("enabled", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tray.Control<ToolStripItem>("cancelSyncToolStripMenuItem")));
+
+                inProgress.Set();
+                Tray.WaitFor(() => trayIcon.Icon != still && cancelEnabled());
+
+                // The animator puts the still icon back when it stops.
+                inProgress.Reset();
+                Tray.WaitFor(() => trayIcon.Icon == still && !cancelEnabled());
             }
         }
     }
