@@ -712,6 +712,10 @@ namespace Pelratec.BasisTransport
          this.m_config = Configuration.GetInstance();
 
          this.m_config.ErrorOccurred += new Configuration.ConfigurationErrorEventHandler(Config_ErrorOccurred);
+
+         // Set before the window is made: Mono makes the window again when this changes, and
+         // the Comm events that Load starts Invoke on it.
+         ShowInTaskbar = !m_config.MinimizeOnStartup;
       }
 
       /// <summary>
@@ -816,9 +820,7 @@ namespace Pelratec.BasisTransport
             // logged once, and later ones stay silent until a clean report resets the count.
             if (this.m_commErrorCount == 2)
             {
-               this.Comm_StatusMessageAdded(string.Format("ERROR: Comm does not detect available device (autodetect: {0}, path: {1})",
-                                       (autodetect ? "on" : "off"),
-                                       path));
+               this.Comm_StatusMessageAdded(error);
 
             }
          }
@@ -1017,6 +1019,13 @@ namespace Pelratec.BasisTransport
 
       private void MainForm_Load(object sender, EventArgs e)
       {
+         // Mono raises Load again when a hidden form whose handle was recreated (by the
+         // ShowInTaskbar change) is shown. The load runs once per window.
+         if (this.m_singleton != null)
+         {
+            return;
+         }
+
          //
          // See if we're already running.
          //
@@ -1066,7 +1075,6 @@ namespace Pelratec.BasisTransport
             if (m_config.MinimizeOnStartup)
             {
                this.Hide();
-               ShowInTaskbar = false;
             }
 
             // The menu items are built once and reused. SetupDeviceMenu adds and removes them, and

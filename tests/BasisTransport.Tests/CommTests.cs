@@ -76,8 +76,8 @@ namespace BasisTransport.Tests
         }
 
         /// <summary>
-        /// A mismatch with the active target is logged on the second report in a row only, and a
-        /// clean report resets the count.
+        /// A mismatch with the active target is logged with its own reason on the second report in
+        /// a row only, and a clean report resets the count.
         /// </summary>
         [Fact]
         public void DeviceStatusMismatch_IsLoggedOnTheSecondReportInARow()
@@ -86,20 +86,23 @@ namespace BasisTransport.Tests
             {
                 Tray.WaitFor(() => tray.OnUi(() => tray.Control<ToolStripStatusLabel>("statusBarItemDriveStatus").Text) == "Ready");
                 string path = Tray.Config.SyncPath;
-                Func<int> logged = () => tray.Log.Split(new[] { "ERROR: Comm does not detect" }, StringSplitOptions.None).Length - 1;
+                bool autodetect = Tray.Config.DetectRemovableMedia;
+                Func<string, int> logged = text => tray.Log.Split(new[] { text }, StringSplitOptions.None).Length - 1;
+                string pathMismatch = "ERROR: Settings mismatch - Comm sync path is elsewhere and Tray sync path is " + path;
 
-                tray.OnUi(() => tray.Form.UpdateCommDeviceStatus(true, true, path));
-                Assert.Equal(0, logged());
-                tray.OnUi(() => tray.Form.UpdateCommDeviceStatus(true, true, path));
-                tray.OnUi(() => tray.Form.UpdateCommDeviceStatus(true, false, "elsewhere"));
-                Assert.Equal(1, logged());
+                tray.OnUi(() => tray.Form.UpdateCommDeviceStatus(true, autodetect, "elsewhere"));
+                Assert.Equal(0, logged(pathMismatch));
+                tray.OnUi(() => tray.Form.UpdateCommDeviceStatus(true, autodetect, "elsewhere"));
+                tray.OnUi(() => tray.Form.UpdateCommDeviceStatus(true, autodetect, "elsewhere"));
+                Assert.Equal(1, logged(pathMismatch));
 
-                tray.OnUi(() => tray.Form.UpdateCommDeviceStatus(true, false, path));
+                tray.OnUi(() => tray.Form.UpdateCommDeviceStatus(true, autodetect, path));
                 Assert.Contains("Sync path is " + path, tray.Log);
-                tray.OnUi(() => tray.Form.UpdateCommDeviceStatus(false, false, path));
-                Assert.Equal(1, logged());
-                tray.OnUi(() => tray.Form.UpdateCommDeviceStatus(false, false, path));
-                Assert.Equal(2, logged());
+                tray.OnUi(() => tray.Form.UpdateCommDeviceStatus(false, autodetect, path));
+                Assert.Equal(0, logged("does not detect available device"));
+                tray.OnUi(() => tray.Form.UpdateCommDeviceStatus(false, autodetect, path));
+                Assert.Equal(1, logged("does not detect available device"));
+                Assert.Equal(2, logged("ERROR:"));
             }
         }
     }

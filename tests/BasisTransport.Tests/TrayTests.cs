@@ -86,6 +86,37 @@ namespace BasisTransport.Tests
             }
         }
 
+        /// <summary>
+        /// Hidden at startup, then shown from the tray menu, the window keeps running and listening
+        /// until Exit (Mono raises Load again when ShowInTaskbar changes).
+        /// </summary>
+        [Fact]
+        public void MinimizeOnStartup_AndShowFromTheTray_KeepRunningUntilExit()
+        {
+            Configuration config = Tray.FreshConfig();
+            config.MinimizeOnStartup = true;
+            config.Save();
+
+            using (Tray tray = new Tray())
+            {
+                Thread.Sleep(1000);
+                Assert.False(tray.Form.IsDisposed);
+                Assert.False(tray.Form.ShowInTaskbar);
+                Tray.Send("SYNC|END|Listening at startup;");
+                Tray.WaitFor(() => tray.Log.Contains("Listening at startup"));
+
+                tray.Click("showToolStripMenuItem");
+                Thread.Sleep(1000);
+                Assert.True(tray.OnUi(() => tray.Form.Visible && tray.Form.ShowInTaskbar));
+                Tray.Send("SYNC|END|Listening after Show;");
+                Tray.WaitFor(() => tray.Log.Contains("Listening after Show"));
+
+                tray.ClickLater("fileMenuItemExit");
+                Tray.WaitFor(() => tray.Form.IsDisposed);
+            }
+            Tray.FreshConfig();
+        }
+
         [Fact]
         public void Options_Ok_SavesTheChosenSettings()
         {
