@@ -103,7 +103,9 @@ namespace BasisTransport.Tests
                 Assert.False(tray.Form.IsDisposed);
                 Assert.False(tray.Form.ShowInTaskbar);
                 Tray.Send("SYNC|END|Listening at startup;");
-                Tray.WaitFor(() => tray.Log.Contains("Listening at startup"));
+                // Comm's events Invoke on the window, which Show makes again: let Comm wait for
+                // the next client first.
+                Tray.WaitFor(() => tray.Log.LastIndexOf("Waiting for connection") > tray.Log.IndexOf("Listening at startup"));
 
                 tray.Click("showToolStripMenuItem");
                 Thread.Sleep(1000);
