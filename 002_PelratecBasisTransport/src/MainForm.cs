@@ -71,6 +71,7 @@ namespace Pelratec.BasisTransport
       private delegate void UpdateTransferStatusDelegate(DeviceStatus deviceStatus);
       private delegate void ShowMainWindowDelegate();
       private delegate void UpdateDeviceMenuDelegate();
+      private delegate void ShowBalloonTipDelegate(int timeout, string tipTitle, string tipText, ToolTipIcon tipIcon);
 
       #endregion
 
@@ -1214,10 +1215,12 @@ namespace Pelratec.BasisTransport
       private void trayIcon_DoubleClick(object sender, MouseEventArgs e)
       {
          // Restores only when the window is hidden to the tray.
+         // ShowInTaskbar goes first: under Mono the hidden window can still be minimized, and
+         // showing it first raises Resize, which would hide it again.
          if (!ShowInTaskbar)
          {
-            this.Show();
             ShowInTaskbar     = true;
+            this.Show();
             WindowState       = FormWindowState.Normal;
          }
       }
@@ -1230,8 +1233,8 @@ namespace Pelratec.BasisTransport
 
       private void trayIconMenuShow_Click(object sender, EventArgs e)
       {
-         this.Visible      = true;
          ShowInTaskbar     = true;
+         this.Visible      = true;
          WindowState       = FormWindowState.Normal;
 
          this.Focus();
@@ -1402,7 +1405,7 @@ namespace Pelratec.BasisTransport
             this.m_isSyncInProgress = true;
             this.TrayIconAnimationStart();
 
-            trayIcon.ShowBalloonTip(1000, "BEST Transport", stepTitle, ToolTipIcon.Info);
+            this.Invoke(new ShowBalloonTipDelegate(trayIcon.ShowBalloonTip), new object[] { 1000, "BEST Transport", stepTitle, ToolTipIcon.Info });
 
             this.Invoke(new ProgressBarStartDelegate(this.ProgressBarStart), new object[] { numSteps });
             this.Invoke(new AddStatusTextDelegate(this.AddStatus), new object[] { "COMM", stepTitle });
@@ -1429,7 +1432,7 @@ namespace Pelratec.BasisTransport
 
             this.Invoke(new UpdateTrayIconDelegate(this.TrayIconAnimationStop), new object[] {  });
 
-            trayIcon.ShowBalloonTip(1000, "BEST Transport", title, ToolTipIcon.Info);
+            this.Invoke(new ShowBalloonTipDelegate(trayIcon.ShowBalloonTip), new object[] { 1000, "BEST Transport", title, ToolTipIcon.Info });
 
             this.Invoke(new ProgressBarEndDelegate(this.ProgressBarEnd), (object[])null);
             this.Invoke(new AddStatusTextDelegate(this.AddStatus), new object[] { "COMM", title });
@@ -1445,7 +1448,7 @@ namespace Pelratec.BasisTransport
          {
             this.TrayIconAnimationStart();
 
-            trayIcon.ShowBalloonTip(1000, "BEST Transport", stepName, ToolTipIcon.Info);
+            this.Invoke(new ShowBalloonTipDelegate(trayIcon.ShowBalloonTip), new object[] { 1000, "BEST Transport", stepName, ToolTipIcon.Info });
 
             this.Invoke(new ProgressBarStepDelegate(this.ProgressBarStep), new object[] { stepNum });
             this.Invoke(new AddStatusTextDelegate(this.AddStatus), new object[] { "COMM", stepName });
