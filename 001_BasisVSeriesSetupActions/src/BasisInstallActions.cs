@@ -77,10 +77,13 @@ namespace BasisVSeriesSetupActions
             string arguments = "/s ";
             if (action.Equals(REGISTER_ACTION_REGISTER))
             {
-                // Registering first replaces the library file with the build that matches the
+                // Registering first replaces each library file with the build that matches the
                 // installed product, then falls through to run regsvr32. Unregistering skips this
-                // step and leaves the file in place.
-                InstallDLL(target);
+                // step and leaves the files in place.
+                foreach (string t in target.Split(','))
+                {
+                    InstallDLL(t);
+                }
             }
             else if (action.Equals(REGISTER_ACTION_UNREGISTER))
             {
@@ -93,8 +96,7 @@ namespace BasisVSeriesSetupActions
             }
 
             // TARGET may list several comma-separated paths, and each is passed to regsvr32
-            // separately. InstallDLL, however, receives the whole unsplit string, so the file
-            // replacement works on the full value as a single path.
+            // separately.
             string[] targets = target.Split(',');
             foreach (string t in targets)
             {
@@ -110,11 +112,16 @@ namespace BasisVSeriesSetupActions
 
                     // let it register
                     regsvr32.WaitForExit();
-                    // Gives registration a short settle time after regsvr32 exits. The exit code
-                    // is not checked, so a failed registration does not raise an error here.
+                    // Gives registration a short settle time after regsvr32 exits. A non-zero exit
+                    // code fails the step.
                     System.Threading.Thread.Sleep(500);
 
+                    int exitCode = regsvr32.ExitCode;
                     regsvr32.Dispose();
+                    if (exitCode != 0)
+                    {
+                        throw new InstallException(string.Format("regsvr32 {0}\"{1}\" failed with exit code {2}.", arguments, t, exitCode));
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -125,6 +132,7 @@ namespace BasisVSeriesSetupActions
 
         public void InstallDLL(string target)
         {
+            RegistryKey bundleKey = null;
             try
             {
                 target = target.Trim();
@@ -133,7 +141,7 @@ namespace BasisVSeriesSetupActions
                 string tempFolder = Path.Combine(dllPath, "Temp");
 
                 string productRegKey = REGKEY_BASIS_PRODUCT_CODE;
-                RegistryKey bundleKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(productRegKey);
+                bundleKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(productRegKey);
                 // The native registry view is read first, and the Wow6432Node path is used only
                 // when that key is absent.
                 if (null == bundleKey)
@@ -233,6 +241,13 @@ namespace BasisVSeriesSetupActions
             catch (Exception ex)
             {
                 throw new InstallException(ex.Message);
+            }
+            finally
+            {
+                if (null != bundleKey)
+                {
+                    bundleKey.Close();
+                }
             }
         }
 
@@ -342,6 +357,7 @@ namespace BasisVSeriesSetupActions
                         {
                             processExists = true;
                         }
+                        p.Dispose();
                     }
 
                     if (!processExists)

@@ -84,6 +84,20 @@ namespace BasisTransport.Tests
         }
 
         [Fact]
+        public void RegisterDll_SeveralTargets_WritesAndRegistersEach()
+        {
+            Product("{E8461246-5EF2-44F7-A051-DF052CC14626}", "9.9.9.9", "M");
+            string first = Path.Combine(m_folder, "a.dll");
+            string second = Path.Combine(m_folder, "b.dll");
+
+            Run("Install", "METHOD", "REGISTERDLL", "ACTION", "REGISTER", "TARGET", first + "," + second);
+
+            Assert.Equal("Placeholder for the product build BASIS_v7.4.dll", File.ReadAllText(first).Trim());
+            Assert.Equal("Placeholder for the product build BASIS_v7.4.dll", File.ReadAllText(second).Trim());
+            Assert.Equal(new[] { "/s " + first, "/s " + second }, Registered);
+        }
+
+        [Fact]
         public void RegisterDll_UnknownCodeAndVersion_TheBranchPicksTheFirstMatchingBuild()
         {
             Product("{00000000-0000-0000-0000-000000000000}", "9.9.9.9", "U");
