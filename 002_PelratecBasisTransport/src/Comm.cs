@@ -92,9 +92,10 @@ namespace Pelratec.BasisTransport
 
             do
             {
+                NamedPipeServerStream pipeServer = null;
                 try
                 {
-                    NamedPipeServerStream pipeServer = new NamedPipeServerStream("BATRANSPIPE");
+                    pipeServer = new NamedPipeServerStream("BATRANSPIPE");
 
                     this.PostStatus("Waiting for connection ...");
 
@@ -137,8 +138,9 @@ namespace Pelratec.BasisTransport
                                 int termIdx = commandBufferStr.IndexOf(COMMAND_TERMINATOR);
                                 // Without a terminator the text stays buffered and joins the next
                                 // read. Remove drops the command and the ';', so the buffer
-                                // SYNC|END|Done;DEV leaves DEV.
-                                if (termIdx != -1)
+                                // SYNC|END|Done;DEV leaves DEV. Each terminated command in the
+                                // buffer is processed in turn.
+                                while (termIdx != -1)
                                 {
                                     // Move a termated version of the command off to another variable
                                     string terminatedStr = commandBufferStr.Substring(0, termIdx);
@@ -164,6 +166,9 @@ namespace Pelratec.BasisTransport
 
                                         this.ProcessCommand(category, commandArgList);
                                     }
+
+                                    commandBufferStr = commandBuffer.ToString();
+                                    termIdx = commandBufferStr.IndexOf(COMMAND_TERMINATOR);
                                 }
                             }
                         }
@@ -184,7 +189,12 @@ namespace Pelratec.BasisTransport
                 catch (Exception ex)
                 {
                     // Any exception ends the worker for good with status Error. This includes one
-                    // thrown by an event handler, because handlers run inline here.
+                    // thrown by an event handler, because handlers run inline here. The pipe is
+                    // released first.
+                    if (pipeServer != null)
+                    {
+                        pipeServer.Close();
+                    }
                     this.PostStatus(String.Format("Error receiving data: {0}", ex.Message));
                     continueRunning = false;
                     this.Status = ConnectionStatus.Error;

@@ -318,11 +318,12 @@ namespace Pelratec.BasisTransport
       {
         lock (s_lock)
         {
+          // Serialized before the file is opened, so a serialization error leaves the file as it
+          // was and reaches ErrorOccurred below.
+          string xml = Serialize();
           using (StreamWriter sw = new StreamWriter(ConfigPathAndFile, false))
           {
-            // Serialize returns an empty string when it fails, so a serialization error leaves an
-            // empty config file. The next Load then falls back to the defaults.
-            sw.Write(Serialize());
+            sw.Write(xml);
             sw.Close();
             // m_hasChanged is set only after a write that did not throw. A failed save therefore
             // never reports a change.
@@ -361,7 +362,7 @@ namespace Pelratec.BasisTransport
 
           // The root is re-read through XmlDocument and only its OuterXml is kept, so the saved
           // file has no XML declaration. The path must match the XmlRoot name on
-          // ConfigurationSettings, or node is null and the result is empty.
+          // ConfigurationSettings, or node is null and Serialize throws.
           XmlNode node = doc.SelectSingleNode("/BESTOfflineSeriesConfiguration");
 
           xml = node.OuterXml;
@@ -369,6 +370,8 @@ namespace Pelratec.BasisTransport
       }
       catch (Exception) 
       {
+        // Passed on to Save, which keeps the old file and raises ErrorOccurred.
+        throw;
       }
 
       return xml;

@@ -185,17 +185,17 @@ namespace Pelratec.BasisTransport
                     // Buffer up the TotalSize
                     long available = drive.TotalSize / 1024;
 
-                    // Units step from KB to MB, GB and TB, using integer division by 1024, then
-                    // 1,024,000 and so on. An 8,000,000,000-byte drive gives 7,812,500 KB, which
-                    // exceeds 1024, so it shows 7812 MB.
+                    // Units step from KB to MB, GB and TB, with integer division by a further 1024
+                    // while the value exceeds 1024. An 8,000,000,000-byte drive gives 7,812,500 KB,
+                    // then 7629 MB, so it shows 7 GB.
                     long displayDenom = 1024;
 
                     int decimalPlaceCount = 1;
 
                     // Check to see just how many decimal places we need to shift to show the number
-                    while (decimalPlaceCount < 4 && available > displayDenom)
+                    while (decimalPlaceCount < 4 && available > 1024)
                     {
-                        displayDenom *= 1000;
+                        displayDenom *= 1024;
                         decimalPlaceCount += 1;
                         available = drive.TotalSize / displayDenom;
                     }
@@ -336,9 +336,13 @@ namespace Pelratec.BasisTransport
 
             this.RefreshDriveList();
 
+            // A drive removed meanwhile can leave a saved index past the end of the new list.
             for (int i = 0; i < selectedIndices.Count; i++)
             {
-                this.mediaListBox.SelectedIndices.Add(selectedIndices[i]);
+                if (selectedIndices[i] < this.mediaListBox.Items.Count)
+                {
+                    this.mediaListBox.SelectedIndices.Add(selectedIndices[i]);
+                }
             }
 
             // Drive Status changed, send a ping
@@ -348,6 +352,7 @@ namespace Pelratec.BasisTransport
                 // errors propagate, such as being denied FullControl.
                 EventWaitHandle refreshEvent = EventWaitHandle.OpenExisting(EVENT_DEVICE_REFRESH_NAME, EventWaitHandleRights.FullControl);
                 refreshEvent.Set();
+                refreshEvent.Close();
             }
             catch (WaitHandleCannotBeOpenedException)
             {
@@ -396,9 +401,13 @@ namespace Pelratec.BasisTransport
 
             this.RefreshDriveList();
 
+            // A drive removed meanwhile can leave a saved index past the end of the new list.
             for (int i = 0; i < selectedIndices.Count; i++)
             {
-                this.mediaListBox.SelectedIndices.Add(selectedIndices[i]);
+                if (selectedIndices[i] < this.mediaListBox.Items.Count)
+                {
+                    this.mediaListBox.SelectedIndices.Add(selectedIndices[i]);
+                }
             }
 
             // Drive Status changed, send a ping
@@ -406,6 +415,7 @@ namespace Pelratec.BasisTransport
             {
                 EventWaitHandle refreshEvent = EventWaitHandle.OpenExisting(EVENT_DEVICE_REFRESH_NAME, EventWaitHandleRights.FullControl);
                 refreshEvent.Set();
+                refreshEvent.Close();
             }
             catch (WaitHandleCannotBeOpenedException)
             {

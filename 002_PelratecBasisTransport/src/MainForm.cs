@@ -1010,7 +1010,7 @@ namespace Pelratec.BasisTransport
          // can keep syncing to it after the tray exits. Otherwise the target is cleared.
          if (this.m_config.SyncToFile)
          {
-            this.ActivateDirectory(this.m_config.FileSyncPath, this.m_config.FileSyncDatabaseFilename, this.m_config.DetectRemovableMedia);
+            this.ActivateDirectory(this.m_config.FileSyncPath, this.m_config.FileSyncDatabaseFilename, this.m_config.FileSyncDetectRemovableMedia);
          }
          else
          {
@@ -1115,7 +1115,8 @@ namespace Pelratec.BasisTransport
             {
                this.SetupMobileCommunication(this.m_autoDetectMobile);
 
-               if (this.m_commMobile.DevicePresent)
+               // m_commMobile stays null when RAPI could not be created.
+               if (this.m_commMobile != null && this.m_commMobile.DevicePresent)
                {
                   this.m_isMobileDeviceAvailable = true;
                }
@@ -1403,20 +1404,21 @@ namespace Pelratec.BasisTransport
          try
          {
             this.m_isSyncInProgress = true;
-            this.TrayIconAnimationStart();
+
+            // A sync with at least one step means the host copy of the mobile database now differs
+            // from the device. An eject is then needed before unplugging, and this state makes the
+            // eject button glow. It is marked before the UI calls, so none of them can skip it.
+            if ((this.m_mobileDeviceStatus == MobileDeviceStatus.Active) && (numSteps != 0))
+            {
+               this.m_mobileDeviceStatus = MobileDeviceStatus.ActiveWithNewData;
+            }
+
+            this.Invoke(new UpdateTrayIconDelegate(this.TrayIconAnimationStart), new object[] {  });
 
             this.Invoke(new ShowBalloonTipDelegate(trayIcon.ShowBalloonTip), new object[] { 1000, "BEST Transport", stepTitle, ToolTipIcon.Info });
 
             this.Invoke(new ProgressBarStartDelegate(this.ProgressBarStart), new object[] { numSteps });
             this.Invoke(new AddStatusTextDelegate(this.AddStatus), new object[] { "COMM", stepTitle });
-
-            // A sync with at least one step means the host copy of the mobile database now differs
-            // from the device. An eject is then needed before unplugging, and this state makes the
-            // eject button glow.
-            if ((this.m_mobileDeviceStatus == MobileDeviceStatus.Active) && (numSteps != 0))
-            {
-               this.m_mobileDeviceStatus = MobileDeviceStatus.ActiveWithNewData;
-            }
          }
          catch (Exception)
          {
@@ -1446,7 +1448,7 @@ namespace Pelratec.BasisTransport
       {
          try
          {
-            this.TrayIconAnimationStart();
+            this.Invoke(new UpdateTrayIconDelegate(this.TrayIconAnimationStart), new object[] {  });
 
             this.Invoke(new ShowBalloonTipDelegate(trayIcon.ShowBalloonTip), new object[] { 1000, "BEST Transport", stepName, ToolTipIcon.Info });
 
@@ -1486,7 +1488,7 @@ namespace Pelratec.BasisTransport
                this.m_autoDetectMobile = this.m_config.SyncToMobileDevice;
                this.SetupMobileCommunication(this.m_autoDetectMobile);
 
-               if (this.m_autoDetectMobile && this.m_commMobile.DevicePresent)
+               if (this.m_autoDetectMobile && this.m_commMobile != null && this.m_commMobile.DevicePresent)
                {
                   this.m_isMobileDeviceAvailable = true;
                }

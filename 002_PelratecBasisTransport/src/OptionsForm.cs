@@ -96,13 +96,14 @@ namespace Pelratec.BasisTransport {
             m_config.FileSyncDetectRemovableMedia = FileSyncDetectRemovableMedia;
 
             
-            // Copies the chosen primary target into the active Sync settings. User-choose clears
+            // Copies the chosen primary target into the active Sync settings; a fixed directory is
+            // the path, while auto-detect leaves the path to the drive found. User-choose clears
             // them so no single target is preset.
             switch (PrimarySyncOption) {
                 case Configuration.SYNC_PRIMARY_SYNC_FILE:
                      m_config.DetectRemovableMedia = FileSyncDetectRemovableMedia;
                      m_config.SyncDatabaseFilename = FileSyncDatabaseFilename;
-                     if (FileSyncDetectRemovableMedia) {
+                     if (!FileSyncDetectRemovableMedia) {
                          m_config.SyncPath = FileSyncDatabaseDirectory;                     
                      }
                     break;
@@ -278,6 +279,7 @@ namespace Pelratec.BasisTransport {
             if (fbd.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
                 syncDirectoryTextBox.Text = fbd.SelectedPath;
             }
+            fbd.Dispose();
         }
 
         private void syncDirectoryTextBox_Validating(object sender, CancelEventArgs e) {

@@ -48,6 +48,7 @@ namespace BasisTransport.Tests
                     Write(pipe, "BOGUS|1;");
                     Write(pipe, "SYNC|STE");
                     Write(pipe, "P|4|Half;");
+                    Write(pipe, "SYNC|STEP|5|Five;SYNC|STEP|6|Six;");
                     Write(pipe, "SYNC|START;");
                     Write(pipe, "SYNC|START|many|Title;");
                     Write(pipe, "DEVICE|STATUS|1|0|e:\\;");
@@ -57,7 +58,7 @@ namespace BasisTransport.Tests
 
                 Assert.Equal(new[]
                 {
-                    "status Connected", "begin 3 Download", "step 2 Copying", "step 4 Half",
+                    "status Connected", "begin 3 Download", "step 2 Copying", "step 4 Half", "step 5 Five", "step 6 Six",
                     "begin -1 Download started ...", "begin -1 Title", "device True False E:\\", "end Done",
                     "status Disconnected",
                 }, seen);

@@ -88,6 +88,24 @@ namespace BasisTransport.Tests
         }
 
         [Fact]
+        public void Exit_WithFileSyncOnWhileTheDeviceIsTheTarget_SavesTheFileTargetWithItsOwnAutodetect()
+        {
+            PlugIn("device data");
+            Tray.Config.SyncToFile = true;
+            Tray.Config.Save();
+
+            using (Tray tray = new Tray())
+            {
+                Tray.WaitFor(() => Status(tray) == "Active");
+
+                tray.ClickLater("fileMenuItemExit");
+                Tray.WaitFor(() => tray.Form.IsDisposed);
+
+                Assert.Contains("<sync path=\"" + Tray.Config.FileSyncPath + "\" databaseFilename=\"BESTOfflineSeries.sdf\" detectRemovableMedia=\"1\"", Tray.ConfigFileText);
+            }
+        }
+
+        [Fact]
         public void Eject_WithNoHostCopy_FailsWithItsMessageInTheLog()
         {
             PlugIn(null);

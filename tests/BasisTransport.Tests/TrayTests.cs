@@ -143,6 +143,7 @@ namespace BasisTransport.Tests
                 Assert.Equal(folder, saved.FileSyncPath);
                 Assert.Equal("Other.sdf", saved.FileSyncDatabaseFilename);
                 Assert.Equal("Other.sdf", saved.SyncDatabaseFilename);
+                Assert.Equal(folder, saved.SyncPath);
                 Assert.False(saved.DetectRemovableMedia);
                 Assert.Equal(Configuration.SYNC_PRIMARY_SYNC_FILE, saved.PrimarySyncOption);
                 Assert.True(saved.MinimizeOnStartup);
@@ -295,6 +296,14 @@ namespace BasisTransport.Tests
                     Tray.Field<Button>(media, "selectAllButton").PerformClick();
                     Assert.Empty(Tray.Field<ListBox>(media, "mediaListBox").Items);
                     Assert.False(Tray.Field<Button>(media, "configureButton").Enabled);
+
+                    // A listed drive that is gone by the time Deconfigure refreshes the list.
+                    Tray.Field<ListBox>(media, "mediaListBox").Items.Add("/ (Removable Disk)");
+                    Tray.Field<System.Collections.Generic.List<DriveInfo>>(media, "m_drives").Add(new DriveInfo("/"));
+                    Tray.Field<ListBox>(media, "mediaListBox").SelectedIndex = 0;
+                    Tray.Field<Button>(media, "deconfigureButton").PerformClick();
+                    Assert.Empty(Tray.Field<ListBox>(media, "mediaListBox").Items);
+                    Assert.Equal(Cursors.Default, media.Cursor);
                 }));
                 media.Invoke(new Action(() => Tray.Field<Button>(media, "closeButton").PerformClick()));
                 Tray.WaitFor(() => !media.Visible);
