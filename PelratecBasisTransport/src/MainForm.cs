@@ -12,7 +12,7 @@ namespace Pelratec.BasisTransport
 {
    public class MainForm : Form
    {
-      #region Contants ***************************************************
+      #region Constants ***************************************************
 
       private const string IMAGE_EJECT        = "eject";
       private const string IMAGE_EJECTGLOW    = "ejectglow";
@@ -97,15 +97,15 @@ namespace Pelratec.BasisTransport
       };
 
       /// <summary>
-      /// Referenced by position: 0 removable drive, 1 mobile, 2 fixed path, 3 no device. The first
-      /// value is the iconImageList key and must match an IMAGE_ constant.
+      /// Indexed by (int)DeviceTypes, so the entries must keep the enum's order. The first value is
+      /// the iconImageList key.
       /// </summary>
       private List<DeviceInfo> Devices = new List<DeviceInfo>()
       {
-         new DeviceInfo("thumb",  "Auto Detect"),
-         new DeviceInfo("mobile", "Mobile Device"),
-         new DeviceInfo("folder", "Fixed Path"),
-         new DeviceInfo("redx",   "NO SYNC DEVICES DETECTED")
+         new DeviceInfo(IMAGE_THUMBDRIVE, "Auto Detect"),
+         new DeviceInfo(IMAGE_MOBILE,     "Mobile Device"),
+         new DeviceInfo(IMAGE_FOLDER,     "Fixed Path"),
+         new DeviceInfo(IMAGE_REDX,       "NO SYNC DEVICES DETECTED")
       };
 
       #endregion **********************************************************
@@ -565,7 +565,7 @@ namespace Pelratec.BasisTransport
          this.statusBarItemDevices.Size                 = new System.Drawing.Size(150, 21);
          this.statusBarItemDevices.Text                 = "No Devices Detected";
 
-         this.statusBarItemDevices.Click += new System.EventHandler(this.toolStripDropDownButton1_Click);
+         this.statusBarItemDevices.Click += new System.EventHandler(this.statusBarItemDevices_Click);
 
          // 
          // statusBarItemEject
@@ -790,7 +790,7 @@ namespace Pelratec.BasisTransport
                {
                   if (autodetect)
                   {
-                     error = string.Format("ERROR: Settings mismatch - Comm is set to autotdetect but Tray is set for mobile device.");
+                     error = "ERROR: Settings mismatch - Comm is set to autotdetect but Tray is set for mobile device.";
                   }
                   else if (path.ToUpper() != m_config.SyncPath.ToUpper())
                   {
@@ -916,9 +916,10 @@ namespace Pelratec.BasisTransport
       }
 
       /// <summary>
-      /// Lists the primary target first and the secondary after "/". PrimarySyncOption 0 makes the
-      /// mobile device primary, and any other value makes the file target primary. For example,
-      /// both enabled, option 0 and removable detection on give "Mobile Device/Auto Detect".
+      /// Lists the primary target first and the secondary after "/". SYNC_PRIMARY_MOBILE makes
+      /// the mobile device primary, and any other value makes the file target primary. For
+      /// example, both enabled, mobile primary and removable detection on give
+      /// "Mobile Device/Auto Detect".
       /// </summary>
       private string ConfiguredDeviceText
       {
@@ -930,14 +931,14 @@ namespace Pelratec.BasisTransport
 
             if (m_config.SyncToFile)
             {
-               string fileDescription = Devices[2].text;
+               string fileDescription = Devices[(int)DeviceTypes.FixedPath].text;
 
                if (m_config.FileSyncDetectRemovableMedia)
                {
-                  fileDescription = Devices[0].text;
+                  fileDescription = Devices[(int)DeviceTypes.ThumbDrive].text;
                }
 
-               if (this.m_config.PrimarySyncOption != 0)
+               if (this.m_config.PrimarySyncOption != Configuration.SYNC_PRIMARY_MOBILE)
                {
                   primaryText = fileDescription;
                }
@@ -949,13 +950,13 @@ namespace Pelratec.BasisTransport
 
             if (m_config.SyncToMobileDevice)
             {
-               if (this.m_config.PrimarySyncOption == 0)
+               if (this.m_config.PrimarySyncOption == Configuration.SYNC_PRIMARY_MOBILE)
                {
-                  primaryText = Devices[1].text;
+                  primaryText = Devices[(int)DeviceTypes.MobileDevice].text;
                }
                else
                {
-                  secondaryText = Devices[1].text;
+                  secondaryText = Devices[(int)DeviceTypes.MobileDevice].text;
                }
             }
 
@@ -1081,20 +1082,20 @@ namespace Pelratec.BasisTransport
             // The menu items are built once and reused. SetupDeviceMenu adds and removes them, and
             // the Tag gives DeviceMenuItem_Click the device type.
             this.m_menuItemThumbDrive = new ToolStripMenuItem(
-               Devices[0].text,
-               this.iconImageList.Images[Devices[0].imageListKey]);
+               Devices[(int)DeviceTypes.ThumbDrive].text,
+               this.iconImageList.Images[Devices[(int)DeviceTypes.ThumbDrive].imageListKey]);
             this.m_menuItemThumbDrive.Tag       = DeviceTypes.ThumbDrive;
             this.m_menuItemThumbDrive.Click    += new EventHandler(this.DeviceMenuItem_Click);
 
             this.m_menuItemMobile = new ToolStripMenuItem(
-               Devices[1].text, 
-               this.iconImageList.Images[Devices[1].imageListKey]);
+               Devices[(int)DeviceTypes.MobileDevice].text, 
+               this.iconImageList.Images[Devices[(int)DeviceTypes.MobileDevice].imageListKey]);
             this.m_menuItemMobile.Tag       = DeviceTypes.MobileDevice;
             this.m_menuItemMobile.Click    += new EventHandler(this.DeviceMenuItem_Click);
 
             this.m_menuItemFixedPath = new ToolStripMenuItem(
-               Devices[2].text, 
-               this.iconImageList.Images[Devices[2].imageListKey]);
+               Devices[(int)DeviceTypes.FixedPath].text, 
+               this.iconImageList.Images[Devices[(int)DeviceTypes.FixedPath].imageListKey]);
             this.m_menuItemFixedPath.Tag       = DeviceTypes.FixedPath;
             this.m_menuItemFixedPath.Click    += new EventHandler(this.DeviceMenuItem_Click);
 
@@ -1436,7 +1437,7 @@ namespace Pelratec.BasisTransport
 
             this.Invoke(new ShowBalloonTipDelegate(trayIcon.ShowBalloonTip), new object[] { 1000, "BEST Transport", title, ToolTipIcon.Info });
 
-            this.Invoke(new ProgressBarEndDelegate(this.ProgressBarEnd), (object[])null);
+            this.Invoke(new ProgressBarEndDelegate(this.ProgressBarEnd), null);
             this.Invoke(new AddStatusTextDelegate(this.AddStatus), new object[] { "COMM", title });
          }
          catch (Exception)
@@ -1553,8 +1554,6 @@ namespace Pelratec.BasisTransport
       private void bgwDriveStatus_DoWork(object sender, DoWorkEventArgs e)
       {
          BackgroundWorker worker    = (BackgroundWorker)sender;
-
-         bool autoDetect            = m_config.DetectRemovableMedia;
 
          bool directoryWasAvailable = false;
          bool mobileWasAvailable    = false;
@@ -1737,12 +1736,13 @@ namespace Pelratec.BasisTransport
                   if (this.m_config.SyncToMobileDevice)
                   {
                      // Mobile is active and the directory has just appeared, with the file target
-                     // preferred (option not 0). Option 1 switches at once unless the device holds
-                     // unsaved changes, in which case the user is asked. directoryWasAvailable is
-                     // updated so the switch or prompt happens once per appearance.
-                     if (this.m_isMobileDeviceAvailable && (this.m_config.PrimarySyncOption != 0) && this.m_isDirectoryAvailable && !directoryWasAvailable)
+                     // preferred (not SYNC_PRIMARY_MOBILE). SYNC_PRIMARY_SYNC_FILE switches at once
+                     // unless the device holds unsaved changes, in which case the user is asked.
+                     // directoryWasAvailable is updated so the switch or prompt happens once per
+                     // appearance.
+                     if (this.m_isMobileDeviceAvailable && (this.m_config.PrimarySyncOption != Configuration.SYNC_PRIMARY_MOBILE) && this.m_isDirectoryAvailable && !directoryWasAvailable)
                      {
-                        if ((m_config.PrimarySyncOption == 1) && (this.m_mobileDeviceStatus != MobileDeviceStatus.ActiveWithNewData))
+                        if ((m_config.PrimarySyncOption == Configuration.SYNC_PRIMARY_SYNC_FILE) && (this.m_mobileDeviceStatus != MobileDeviceStatus.ActiveWithNewData))
                         {
                            this.ActivateDirectory(directoryFilePath, this.m_config.FileSyncDatabaseFilename, this.m_config.FileSyncDetectRemovableMedia);
                            currentDeviceStatus = (m_config.FileSyncDetectRemovableMedia ? DeviceStatus.ThumbReady : DeviceStatus.DiskFileReady);
@@ -1788,11 +1788,11 @@ namespace Pelratec.BasisTransport
                      if (this.m_isDirectoryAvailable)
                      {
                         // A mobile device has just appeared while a directory is active, and the
-                        // directory is not forced as primary (option 1). Option 0 switches to
-                        // mobile, and any other value asks the user.
-                        if ((this.m_config.PrimarySyncOption != 1) && this.m_isMobileDeviceAvailable && !mobileWasAvailable)
+                        // directory is not forced as primary (SYNC_PRIMARY_SYNC_FILE).
+                        // SYNC_PRIMARY_MOBILE switches to mobile, and any other value asks the user.
+                        if ((this.m_config.PrimarySyncOption != Configuration.SYNC_PRIMARY_SYNC_FILE) && this.m_isMobileDeviceAvailable && !mobileWasAvailable)
                         {
-                           if (this.m_config.PrimarySyncOption == 0)
+                           if (this.m_config.PrimarySyncOption == Configuration.SYNC_PRIMARY_MOBILE)
                            {
                               this.m_mobileDeviceStatus  = MobileDeviceStatus.ActivateRequested;
                            }
@@ -1832,25 +1832,25 @@ namespace Pelratec.BasisTransport
 
                else // nothing is active
                {
-                  // Both targets are available. PrimarySyncOption 0 prefers mobile, 1 prefers the
-                  // directory, and any other value asks the user.
+                  // Both targets are available. SYNC_PRIMARY_MOBILE prefers mobile,
+                  // SYNC_PRIMARY_SYNC_FILE prefers the directory, and any other value asks the user.
                   if (this.m_isMobileDeviceAvailable && (this.m_mobileDeviceStatus != MobileDeviceStatus.Ejected) && this.m_isDirectoryAvailable)
                   {
                      switch (this.m_config.PrimarySyncOption)
                      {
-                        case 0:
+                        case Configuration.SYNC_PRIMARY_MOBILE:
                         {
                            currentDeviceStatus  = DeviceStatus.MobileActivating;
                            this.m_mobileDeviceStatus = MobileDeviceStatus.ActivateRequested;
                            break;
                         }
-                        case 1:
+                        case Configuration.SYNC_PRIMARY_SYNC_FILE:
                         {
                            this.ActivateDirectory(directoryFilePath, this.m_config.FileSyncDatabaseFilename, this.m_config.FileSyncDetectRemovableMedia);
                            currentDeviceStatus = (m_config.FileSyncDetectRemovableMedia ? DeviceStatus.ThumbReady : DeviceStatus.DiskFileReady);
                            break;
                         }
-                        case 2:
+                        case Configuration.SYNC_PRIMARY_USER_CHOOSE:
                         default:
                         {
                            this.PromptUserForSyncOption(directoryFilePath, this.m_config.FileSyncDatabaseFilename, this.m_config.FileSyncDetectRemovableMedia);
@@ -2049,7 +2049,7 @@ namespace Pelratec.BasisTransport
                
                deviceFolder  = Path.Combine(deviceFolder, MainForm.SDF_FILE_MOBILE);
 
-               if (this.m_commMobile.DeviceFileExists(string.Format(deviceFolder)))
+               if (this.m_commMobile.DeviceFileExists(deviceFolder))
                {
                   // Copies device to host, overwriting the file at MobileSyncPath plus
                   // MobileSyncDatabaseFilename. If the device has no database yet, the existing
@@ -2345,7 +2345,7 @@ namespace Pelratec.BasisTransport
          }
       }
 
-      private void toolStripDropDownButton1_Click(object sender, EventArgs e)
+      private void statusBarItemDevices_Click(object sender, EventArgs e)
       {
 
       }
@@ -2394,8 +2394,8 @@ namespace Pelratec.BasisTransport
          // the status-bar button.
          if (this.m_mobileDeviceStatus != MobileDeviceStatus.Inactive && this.m_mobileDeviceStatus != MobileDeviceStatus.Ejected)
          {
-            this.statusBarItemDevices.Image = this.iconImageList.Images[Devices[1].imageListKey];
-            this.statusBarItemDevices.Text  = Devices[1].text;
+            this.statusBarItemDevices.Image = this.iconImageList.Images[Devices[(int)DeviceTypes.MobileDevice].imageListKey];
+            this.statusBarItemDevices.Text  = Devices[(int)DeviceTypes.MobileDevice].text;
 
             // The main menu is disabled during copies and the eject prompt, so Options cannot
             // change settings meanwhile.
@@ -2414,13 +2414,13 @@ namespace Pelratec.BasisTransport
          {
             if (m_config.DetectRemovableMedia)
             {
-               this.statusBarItemDevices.Image   = this.iconImageList.Images[Devices[0].imageListKey];
-               this.statusBarItemDevices.Text   = Devices[0].text;
+               this.statusBarItemDevices.Image   = this.iconImageList.Images[Devices[(int)DeviceTypes.ThumbDrive].imageListKey];
+               this.statusBarItemDevices.Text   = Devices[(int)DeviceTypes.ThumbDrive].text;
             }
             else
             {
-               this.statusBarItemDevices.Image  = this.iconImageList.Images[Devices[2].imageListKey];
-               this.statusBarItemDevices.Text   = Devices[2].text;
+               this.statusBarItemDevices.Image  = this.iconImageList.Images[Devices[(int)DeviceTypes.FixedPath].imageListKey];
+               this.statusBarItemDevices.Text   = Devices[(int)DeviceTypes.FixedPath].text;
             }
 
             statusBarItemDevices.Enabled  = true;
@@ -2428,8 +2428,8 @@ namespace Pelratec.BasisTransport
          }
          else
          {
-            this.statusBarItemDevices.Image  = this.iconImageList.Images[Devices[3].imageListKey];
-            this.statusBarItemDevices.Text   = Devices[3].text;
+            this.statusBarItemDevices.Image  = this.iconImageList.Images[Devices[(int)DeviceTypes.NoDevice].imageListKey];
+            this.statusBarItemDevices.Text   = Devices[(int)DeviceTypes.NoDevice].text;
 
             statusBarItemDevices.Enabled  = true;
             mainMenu.Enabled              = true;
