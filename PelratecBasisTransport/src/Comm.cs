@@ -126,7 +126,7 @@ namespace Pelratec.BasisTransport
                             // Was there anything substantial added to the buffer?
                             if (currentBuffer.Length == 0)
                             {
-                                this.PostStatus(String.Format("EMPTY CMD received: Ignoring ..."));
+                                this.PostStatus("EMPTY CMD received: Ignoring ...");
                             }
                             else
                             {

@@ -19,7 +19,7 @@ namespace Pelratec.BasisTransport
     public const int SYNC_PRIMARY_SYNC_FILE = (int)PrimarySyncOptions.DiskFile;
     public const int SYNC_PRIMARY_USER_CHOOSE = (int)PrimarySyncOptions.UserSelect;
     private ConfigurationSettings m_configSettings;
-    private object s_lock;
+    private object m_lock;
 
     public delegate void ConfigurationErrorEventHandler(Exception ex);
 
@@ -29,7 +29,7 @@ namespace Pelratec.BasisTransport
 
     private Configuration()
     {
-      s_lock = new object();
+      m_lock = new object();
       Load();
     }
 
@@ -94,7 +94,7 @@ namespace Pelratec.BasisTransport
       {
         // The file stores this flag as an int. Only 1 counts as true, so any other stored value
         // reads as false.
-        return (m_configSettings.SyncOptions.DetectRemovableMedia == 1) ? true : false;
+        return m_configSettings.SyncOptions.DetectRemovableMedia == 1;
       }
       set
       {
@@ -232,7 +232,7 @@ namespace Pelratec.BasisTransport
       {
         // This uses the same 1-means-true rule as DetectRemovableMedia, but reads the fileSync
         // element, not sync.
-        return (m_configSettings.FileSyncOptions.DetectRemovableMedia == 1) ? true : false;
+        return m_configSettings.FileSyncOptions.DetectRemovableMedia == 1;
       }
       set
       {
@@ -254,7 +254,7 @@ namespace Pelratec.BasisTransport
 
     public void Load()
     {
-      lock (s_lock)
+      lock (m_lock)
       {
         try
         {
@@ -316,7 +316,7 @@ namespace Pelratec.BasisTransport
     {
       try
       {
-        lock (s_lock)
+        lock (m_lock)
         {
           // Serialized before the file is opened, so a serialization error leaves the file as it
           // was and reaches ErrorOccurred below.
