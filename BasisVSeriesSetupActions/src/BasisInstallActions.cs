@@ -263,7 +263,7 @@ namespace BasisVSeriesSetupActions
                     // Convert.ToInt32.
                     byte[] fileBytes = new byte[stream.Length + 1];
                     stream.Read(fileBytes, 0, Convert.ToInt32(stream.Length));
-                    localFileStream.Write(fileBytes, 0, Convert.ToInt32(fileBytes.Length - 1));
+                    localFileStream.Write(fileBytes, 0, fileBytes.Length - 1);
                     localFileStream.Flush();
                     localFileStream.Close();
                 }

@@ -327,7 +327,7 @@ namespace Pelratec.BasisTransport
                             // the remaining drives.
                             this.Cursor = Cursors.Default;
                             string msg = String.Format("Unable to create the required files at {0}", drive.RootDirectory);
-                            MessageBox.Show(this as IWin32Window, msg, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show(this, msg, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             this.Cursor = Cursors.WaitCursor;
                         }
                     }
@@ -392,7 +392,7 @@ namespace Pelratec.BasisTransport
                         {
                             this.Cursor = Cursors.Default;
                             string msg = String.Format("Unable to remove the required files from {0}", drive.RootDirectory.Name);
-                            MessageBox.Show(this as IWin32Window, msg, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            MessageBox.Show(this, msg, "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             this.Cursor = Cursors.WaitCursor;
                         }
                     }
